@@ -14,7 +14,7 @@ public partial class update : System.Web.UI.Page
 {
 
     private WELDAREX.WebGather.WebGather wg = new WELDAREX.WebGather.WebGather();
-    private DirPre dirpre = new DirPre(DirPre.DBpathPre.三级);
+    private DirPre dirpre = new DirPre(DirPre.DBpathPre.None);
 
     private XMcfg cfg;
     private WebIO webio = new WebIO(System.Text.Encoding.GetEncoding("GB2312"));

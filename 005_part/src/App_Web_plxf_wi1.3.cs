@@ -23,8 +23,9 @@ public partial class xadmin_Left : System.Web.UI.Page {
     }
 }
 public partial class xadmin_AdminManage : System.Web.UI.Page {
+    protected GridView GV;
     private DB db;
-    private DirPre dirpre = new DirPre(DirPre.DBpathPre.Level1);
+    private DirPre dirpre = new DirPre(DirPre.DBpathPre.One);
 
     protected void Page_Load(object sender, System.EventArgs e) {
         Login loginobj = new Login();
@@ -46,7 +47,7 @@ public partial class xadmin_Login : System.Web.UI.Page {
     }
 }
 public partial class xadmin_chklogin : System.Web.UI.Page {
-    private DirPre dirpre = new DirPre(DirPre.DBpathPre.Level1);
+    private DirPre dirpre = new DirPre(DirPre.DBpathPre.One);
 
     protected void Page_Load(object sender, System.EventArgs e) {
         if (Isfromlocal() < 0) {
@@ -113,7 +114,7 @@ public partial class xadmin_Main : System.Web.UI.Page {
 }
 public partial class xadmin_Do : System.Web.UI.Page {
     private DB db;
-    private DirPre dirpre = new DirPre(DirPre.DBpathPre.Level1);
+    private DirPre dirpre = new DirPre(DirPre.DBpathPre.One);
     private System.Text.Encoding x_encoding = System.Text.Encoding.GetEncoding("GB2312");
 
     protected void Page_Load(object sender, System.EventArgs e) {
