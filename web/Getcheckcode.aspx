@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="Getcheckcode" ContentType="text/html; charset=gb2312" %>
