@@ -374,7 +374,7 @@ public partial class update : System.Web.UI.Page
     }
     private string showpic(string statestr)
     {
-        switch (statestr)
+        switch (statestr.Trim())
         {
             case "晴":
                 return "<img src='images/0.gif' border=0><img src='images/0.gif' border=0>";
