@@ -35,6 +35,7 @@ public class GarneZaTests
         Assert.Equal(3, db.RecordCount("t", ""));
         Assert.Equal(2, db.RecordCount("t", "n>10"));
         Assert.Equal("30", db.RsoneField("t", "n", "name='n3'"));
+        Assert.Equal("", db.RsoneField("t", "n", "name='none'"));
         Assert.Equal(new[] { "n1", "10" }, db.RsRowToArray("t", new[] { "name", "n" }, "id=1"));
         Assert.Equal(new[] { "null", "null" }, db.RsRowToArray("t", new[] { "name", "n" }, "id=9"));
     }
@@ -43,7 +44,8 @@ public class GarneZaTests
     public void DsStartEndPages(string kind)
     {
         DBBase db = NewDb(kind);
-        db.Execute("insert into t (name, n) values ('n4', 40)");
+        db.Execute("insert into t (name, n) values ('n4', 15)");
+        db.Execute("create index t_n on t (n)");
         DataTable first = db.DsStartEnd("t", new[] { "id", "name" }, "id", "", 1, 2).Tables[0];
         Assert.Equal(new object[] { "n1", "n2" }, new object[] { first.Rows[0]["name"], first.Rows[1]["name"] });
         DataTable later = db.DsStartEnd("t", new[] { "name" }, "id", "n>10", 2, 5).Tables[0];
@@ -145,6 +147,7 @@ public class WebGatherTests : IDisposable
                 else if (path == "/utf") body = Encoding.UTF8.GetBytes("天气预报");
                 else if (path == "/img") body = new byte[] { 71, 73, 70, 0, 255 };
                 else c.Response.StatusCode = 404;
+                c.Response.ContentLength64 = body.Length;
                 c.Response.OutputStream.Write(body, 0, body.Length);
                 c.Response.Close();
             }
@@ -169,8 +172,11 @@ public class WebGatherTests : IDisposable
     public void WebRequestGatherFetches()
     {
         WebRequestGather wr = new WebRequestGather();
-        Assert.Equal("天气预报", wr.GetWebHtml(url + "utf"));
-        Assert.Equal("天气预报", wr.GetWebHtml(url + "gb", Encoding.GetEncoding("GB2312")));
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.Equal("天气预报", wr.GetWebHtml(url + "utf"));
+            Assert.Equal("天气预报", wr.GetWebHtml(url + "gb", Encoding.GetEncoding("GB2312")));
+        }
         Assert.Equal("", wr.GetWebHtml(url + "missing"));
         Assert.Equal("", wr.GetWebHtml("http://127.0.0.1:1/"));
     }

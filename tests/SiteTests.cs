@@ -1,8 +1,11 @@
 using System;
+using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
+using MelroVelCheckCode;
 using Xunit;
 
 // A browser against the started site (site/start.sh): cookies, Referer, no redirects followed.
@@ -48,17 +51,39 @@ public class Browser
         return Encoding.GetEncoding(charset.Success ? charset.Groups[1].Value : "GB2312").GetString(body);
     }
 
-    // The captcha of the login page, read back as login.aspx's script does.
+    // The code of a new captcha for the login page, read off its picture as a person does: the
+    // letters that, drawn by CheckImg one more at a time, fall on its dark pixels.
     public string Captcha()
     {
-        Bytes("checkcode.aspx?" + Guid.NewGuid(), Site + "xadmin/login.aspx");
-        return Text("Getcheckcode.aspx?" + Guid.NewGuid(), Site + "xadmin/login.aspx");
+        byte[] picture = Bytes("checkcode.aspx?" + Guid.NewGuid(), Site + "xadmin/login.aspx");
+        return Read(picture, new Bitmap(new MemoryStream(picture)), "");
     }
 
+    private static string Read(byte[] picture, Bitmap seen, string prefix)
+    {
+        foreach (char c in "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789")
+        {
+            byte[] drawn = new CheckImg().ImageByte(prefix + c);
+            if (prefix.Length == 3)
+            {
+                if (drawn.SequenceEqual(picture)) return prefix + c;
+                continue;
+            }
+            Bitmap image = new Bitmap(new MemoryStream(drawn));
+            int stray = 0;
+            for (int x = 0; x < image.Width; x++)
+                for (int y = 0; y < image.Height; y++)
+                    if (image.GetPixel(x, y).GetBrightness() < 0.5 && seen.GetPixel(x, y).GetBrightness() >= 0.5) stray++;
+            string code = stray <= 2 ? Read(picture, seen, prefix + c) : null;
+            if (code != null) return code;
+        }
+        return null;
+    }
+
+    // Without a code, signs in with a new captcha's.
     public string SignIn(string password, string code = null, string referer = Site + "xadmin/login.aspx")
     {
-        string captcha = Captcha();
-        return Text("xadmin/chklogin.aspx", referer, "username=admin&password=" + password + "&checkcode=" + (code ?? captcha.ToLower()));
+        return Text("xadmin/chklogin.aspx", referer, "username=admin&password=" + password + "&checkcode=" + (code ?? Captcha().ToLower()));
     }
 }
 
@@ -75,17 +100,18 @@ public class SiteTests
     }
 
     [Fact]
-    public void CaptchaCodeOnlyForSameHostQueries()
+    public void CaptchaCheckedOnlyForSameHostQueries()
     {
         Browser b = new Browser();
         string login = Browser.Site + "xadmin/login.aspx";
-        Assert.Equal("GIF", Encoding.ASCII.GetString(b.Bytes("checkcode.aspx?1", login), 0, 3));
-        Assert.Matches("^[A-Z0-9]{4}$", b.Text("Getcheckcode.aspx?2", login));
+        string code = b.Captcha();
+        Assert.Equal("0", b.Text("Getcheckcode.aspx?2", login));
+        Assert.Equal("1", b.Text("Getcheckcode.aspx?" + code.ToLower(), login));
         Assert.Equal("非法取得数据！", b.Text("Getcheckcode.aspx", login));
-        Assert.Equal("非法取得数据！", b.Text("Getcheckcode.aspx?2", "http://elsewhere.example/"));
-        Assert.Equal("非法取得数据！", b.Text("Getcheckcode.aspx?2"));
+        Assert.Equal("非法取得数据！", b.Text("Getcheckcode.aspx?" + code, "http://elsewhere.example/"));
+        Assert.Equal("非法取得数据！", b.Text("Getcheckcode.aspx?" + code));
         Assert.Equal("GIF", Encoding.ASCII.GetString(b.Bytes("checkcode.aspx?1", "http://elsewhere.example/"), 0, 3));
-        Assert.Equal("□", b.Text("Getcheckcode.aspx?2", login));
+        Assert.Equal("0", b.Text("Getcheckcode.aspx?" + code, login));
     }
 
     [Fact]
@@ -94,7 +120,9 @@ public class SiteTests
         Browser b = new Browser();
         Assert.Equal("非法浏览", b.SignIn("admin", null, "http://elsewhere.example/"));
         Assert.Equal("非法浏览或用户名、密码为空！", b.SignIn("admin", "WRONG"));
-        Assert.Contains("用户名或密码错误！", b.SignIn("wrong"));
+        string code = b.Captcha().ToLower();
+        Assert.Contains("用户名或密码错误！", b.SignIn("wrong", code));
+        Assert.Equal("非法浏览", b.SignIn("admin", code));
         Assert.Contains(Refused, b.Text("xadmin/main.aspx"));
         b.SignIn("admin");
         Assert.Equal("/xadmin/main.aspx", b.Location);

@@ -85,6 +85,18 @@ public class UpdateTests
     }
 
     [Fact]
+    public void CityWithoutRemotePageKeepsItsData()
+    {
+        string data = Path.Combine(Web, "data", "11111.txt");
+        File.WriteAllText(data, "晴{xm/}", Gb);
+        File.SetLastWriteTime(data, DateTime.Now.AddDays(-1));
+        Assert.Equal("", Update("action=x&id=11111"));
+        Assert.Equal("", Update("action=h&id=11111"));
+        Assert.Equal("晴{xm/}", File.ReadAllText(data, Gb));
+        File.Delete(data);
+    }
+
+    [Fact]
     public void IdLeavingItsFolderIsRefused()
     {
         Assert.Equal("", Update("action=x&id=../probe"));

@@ -24,15 +24,15 @@ namespace WELDAREX.WebGather
                 // stream.
                 Request.Timeout = 30000;
                 Request.Headers.Set("Pragma", "no-cache");
-                HttpWebResponse Response = (HttpWebResponse)Request.GetResponse();
+                using (HttpWebResponse Response = (HttpWebResponse)Request.GetResponse())
+                {
+                    Stream streamReceive = Response.GetResponseStream();
 
-                Stream streamReceive = Response.GetResponseStream();
-
-                // The system default code page is used whatever charset the server declares.
-                Encoding encoding = Encoding.Default;
-                StreamReader streamReader = new System.IO.StreamReader(streamReceive, encoding);
-                getValue = streamReader.ReadToEnd();
-
+                    // The system default code page is used whatever charset the server declares.
+                    Encoding encoding = Encoding.Default;
+                    StreamReader streamReader = new System.IO.StreamReader(streamReceive, encoding);
+                    getValue = streamReader.ReadToEnd();
+                }
             }
             catch
             {
@@ -56,15 +56,15 @@ namespace WELDAREX.WebGather
                 HttpWebRequest Request = (HttpWebRequest)WebRequest.Create(Url);
                 Request.Timeout = 30000;
                 Request.Headers.Set("Pragma", "no-cache");
-                HttpWebResponse Response = (HttpWebResponse)Request.GetResponse();
+                using (HttpWebResponse Response = (HttpWebResponse)Request.GetResponse())
+                {
+                    Stream streamReceive = Response.GetResponseStream();
 
-                Stream streamReceive = Response.GetResponseStream();
-
-                // The given encoding overrides the response's charset; a null encoding throws, is
-                // caught, and gives empty text.
-                StreamReader streamReader = new System.IO.StreamReader(streamReceive, encoding);
-                getValue = streamReader.ReadToEnd();
-
+                    // The given encoding overrides the response's charset; a null encoding throws, is
+                    // caught, and gives empty text.
+                    StreamReader streamReader = new System.IO.StreamReader(streamReceive, encoding);
+                    getValue = streamReader.ReadToEnd();
+                }
             }
             catch
             {

@@ -166,7 +166,7 @@ namespace GarneZa
             _conn1 = this._conn();
             SqlCommand cmd = new SqlCommand(strsql, _conn1);
             _conn1.Open();
-            string returnValue = cmd.ExecuteScalar().ToString();
+            string returnValue = Convert.ToString(cmd.ExecuteScalar());
             _conn1.Close();
             return returnValue;
         }
@@ -342,12 +342,13 @@ namespace GarneZa
                     {
                         strsql = strsql + " where " + whereString;
                     }
-                    strsql = strsql + ")) ";
+                    strsql = strsql + " order by " + primaryfield + ")) ";
                 }
                 if (whereString.Length > 0)
                 {
                     strsql = strsql + "and " + whereString;
                 }
+                strsql = strsql + " order by " + primaryfield;
 
                 SqlConnection _conn1;
                 _conn1 = this._conn();
@@ -490,7 +491,7 @@ namespace GarneZa
             _conn1 = this.Conn();
             OleDbCommand cmd = new OleDbCommand(strsql, _conn1);
             _conn1.Open();
-            string returnValue = cmd.ExecuteScalar().ToString();
+            string returnValue = Convert.ToString(cmd.ExecuteScalar());
             _conn1.Close();
             return returnValue;
         }
@@ -665,12 +666,13 @@ namespace GarneZa
                     {
                         strsql = strsql + " where " + whereString;
                     }
-                    strsql = strsql + ")) ";
+                    strsql = strsql + " order by " + primaryfield + ")) ";
                 }
                 if (whereString.Length > 0)
                 {
                     strsql = strsql + "and " + whereString;
                 }
+                strsql = strsql + " order by " + primaryfield;
 
                 OleDbConnection _conn1;
                 _conn1 = this.Conn();

@@ -137,7 +137,7 @@ public partial class update : System.Web.UI.Page
         s = s.Replace("/tqyb/", "http://www.cma.gov.cn/tqyb/");
 
         String[] sv = s.Split(new string[] { "{xm/}" }, StringSplitOptions.None);
-        if (sv.Length <= 1)
+        if (sv.Length <= 7)
         {
             return "";
         }
@@ -166,6 +166,10 @@ public partial class update : System.Web.UI.Page
         s = s.Replace("<td", "");
         s = s.Replace("<li", "");
         String[] xmarr = s.Split(new string[] { "{xm/}" }, StringSplitOptions.None);
+        if (xmarr.Length <= 68)
+        {
+            return "";
+        }
         String Localstring = null;
         Localstring = Localstring + xmarr[3] + "{xm/}" + "\n"; //当天日期
         Localstring = Localstring + xmarr[4] + "{xm/}" + "\n";
@@ -331,6 +335,10 @@ public partial class update : System.Web.UI.Page
         s = s.Replace("/tqyb/js/m_weather_map_sky.js\"></script>", "{xm/}");
         s = s.Replace("<area shape=\"rect\" coords=\"15,101,42,190\"", "{xm/}");
         String[] sv = s.Split(new string[] { "{xm/}" }, StringSplitOptions.RemoveEmptyEntries);
+        if (sv.Length < 2)
+        {
+            return;
+        }
         s = sv[1]; // 来源于中央站点html文件的数据
         s = s.Replace("/tqyb/img/sky", "images");
         s = s.Replace("/tqyb/img/weather/a60x60gif", "images");
@@ -351,6 +359,10 @@ public partial class update : System.Web.UI.Page
     private void updatex(string cityid, string cityname)
     {
         string localdatastring = GetRemotedata(cityid);
+        if (localdatastring.Length < 1)
+        {
+            return;
+        }
         webio.Write(localdatastring, dirpre.PathPre + "data/" + cityid + ".txt", false);
 
         string newhtml = GetXhtml(localdatastring, cityid, cityname);
@@ -360,6 +372,10 @@ public partial class update : System.Web.UI.Page
     private void updateh(string cityid, string cityname)
     {
         string localdatastring = GetRemotedata(cityid);
+        if (localdatastring.Length < 1)
+        {
+            return;
+        }
         webio.Write(localdatastring, dirpre.PathPre + "data/" + cityid + ".txt", false);
 
         string newhtml = GetHhtml(localdatastring, cityid, cityname);
@@ -418,7 +434,7 @@ public partial class update : System.Web.UI.Page
             case "中雨":
                 return "<img src='images/8.gif' border=0><img src='images/8.gif' border=0>";
             case "晴转雾":
-                return "<img src='images/1.gif' border=0><img src='images/18.gif' border=0>";
+                return "<img src='images/0.gif' border=0><img src='images/18.gif' border=0>";
             case "雨夹雪转多云":
                 return "<img src='images/6.gif' border=0><img src='images/1.gif' border=0>";
             case "暂无预报":

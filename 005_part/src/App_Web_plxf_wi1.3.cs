@@ -63,6 +63,7 @@ public partial class xadmin_chklogin : System.Web.UI.Page {
             p = Request.Form["password"].ToString();
             code = Request.Form["checkcode"].ToString().ToUpper();
             sessioncode = Session["checkcode"].ToString();
+            Session.Remove("checkcode");
         }
         catch {
             Response.Write("非法浏览");

@@ -4,12 +4,12 @@
 <meta charset="utf-8">
 <title>管理登录</title>
 <script>
-// 提交前先对照 ../Getcheckcode.aspx 取得的验证码
+// 提交前先由 ../Getcheckcode.aspx 对照验证码：相符时答 1
 function chk(f) {
     var x = new XMLHttpRequest();
-    x.open("GET", "../Getcheckcode.aspx?" + Math.random(), false);
+    x.open("GET", "../Getcheckcode.aspx?" + encodeURIComponent(f.checkcode.value), false);
     x.send();
-    if (x.responseText != f.checkcode.value.toUpperCase()) {
+    if (x.responseText != "1") {
         alert("验证码错误！");
         return false;
     }
