@@ -38,6 +38,6 @@ public partial class Getcheckcode : System.Web.UI.Page
         string strccode = "";
         try { strccode = Session["checkcode"].ToString(); }
         catch { }
-        Response.Write(strccode.Length > 0 && strccode == ccode.ToUpper() ? "1" : "0");
+        Response.Write(strccode == ccode.ToUpper() ? "1" : "0");
     }
 }
