@@ -8,11 +8,7 @@ using MelroVel;
 using GarneZa;
 using System.Windows.Forms;
 using System.Data.SqlClient;
-using System.Web.UI.WebControls;
-using System.Web.UI.HtmlControls;
 using System.Globalization;
-using System.Web.UI.WebControls;
-using System.Web.UI.HtmlControls;
 
 public class DB
 {

@@ -7,8 +7,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Data.SqlClient;
 using MelroVel;
 using GarneZa;
-using System.Web.UI.WebControls;
-using System.Web.UI.HtmlControls;
 using System.Windows.Forms;
 
 public class Login

@@ -6,8 +6,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Windows.Forms;
-using System.Web.UI.WebControls;
-using System.Web.UI.HtmlControls;
 using MelroVel;
 
 public class XMcfg
