@@ -98,7 +98,7 @@ namespace GarneZa
         #endregion
 
         #region 打开连接
-        private SqlConnection _conn()
+        private SqlConnection Conn()
         {
             string connpath;
             SqlConnection conn;
@@ -118,7 +118,7 @@ namespace GarneZa
         {
             DataSet ds = new DataSet();
             SqlConnection _conn1;
-            _conn1 = this._conn();
+            _conn1 = this.Conn();
             _conn1.Open();
             SqlDataAdapter xda = new SqlDataAdapter(SqlString, _conn1);
             xda.Fill(ds);
@@ -130,7 +130,7 @@ namespace GarneZa
         {
             DataSet ds = new DataSet();
             SqlConnection _conn1;
-            _conn1 = this._conn();
+            _conn1 = this.Conn();
             _conn1.Open();  
             SqlDataAdapter xda = new SqlDataAdapter(SqlString, _conn1);
             xda.Fill(ds, TableName);
@@ -147,7 +147,7 @@ namespace GarneZa
                 strsql = strsql + " where " + WhereString;
             }
             SqlConnection _conn1;
-            _conn1 = this._conn();
+            _conn1 = this.Conn();
             SqlCommand cmd = new SqlCommand(strsql, _conn1);
             _conn1.Open();
             int returnValue = Convert.ToInt32(cmd.ExecuteScalar());
@@ -163,7 +163,7 @@ namespace GarneZa
                 strsql = strsql + " where " + WhereString;
             }
             SqlConnection _conn1;
-            _conn1 = this._conn();
+            _conn1 = this.Conn();
             SqlCommand cmd = new SqlCommand(strsql, _conn1);
             _conn1.Open();
             string returnValue = Convert.ToString(cmd.ExecuteScalar());
@@ -174,7 +174,7 @@ namespace GarneZa
         public override void Execute(string SqlString)
         {
             SqlConnection _conn1;
-            _conn1 = this._conn();
+            _conn1 = this.Conn();
             _conn1.Open();
             SqlCommand cmd = new SqlCommand(SqlString, _conn1);
             cmd.ExecuteNonQuery();
@@ -221,7 +221,7 @@ namespace GarneZa
                 }
                 strsql1 = strsql1 + strsql2;
                 SqlConnection _conn1;
-                _conn1 = this._conn();
+                _conn1 = this.Conn();
                 _conn1.Open();
                 SqlCommand Cmd = new SqlCommand(strsql1, _conn1);
                 for (int l = 0; l < i; l++)
@@ -287,7 +287,7 @@ namespace GarneZa
                 }
 
                 SqlConnection _conn1;
-                _conn1 = this._conn();
+                _conn1 = this.Conn();
                 _conn1.Open();
                 SqlCommand Cmd = new SqlCommand(strsql1, _conn1);
                 for (int l = 0; l < i; l++)
@@ -351,7 +351,7 @@ namespace GarneZa
                 strsql = strsql + " order by " + primaryfield;
 
                 SqlConnection _conn1;
-                _conn1 = this._conn();
+                _conn1 = this.Conn();
                 _conn1.Open();
                 SqlDataAdapter xda = new SqlDataAdapter(strsql, _conn1);
                 xda.Fill(ds);
@@ -375,7 +375,7 @@ namespace GarneZa
                 strsql = strsql + " where " + WhereString;
             }
             SqlConnection _conn1;
-            _conn1 = this._conn();
+            _conn1 = this.Conn();
             SqlCommand cmd = new SqlCommand(strsql, _conn1);
             _conn1.Open();
             SqlDataReader rs = cmd.ExecuteReader();
