@@ -47,18 +47,18 @@ public partial class update : System.Web.UI.Page
 
 
 
-        double xt = GetToNowMinutes(LogTime);
+        double minutes = GetToNowMinutes(LogTime);
         switch (action)
         {
             case "index":
-                if (xt < cfg.IndexUpdateSpan)
+                if (minutes < cfg.IndexUpdateSpan)
                 {
                     return;
                 }
                 updateindex();
                 break;
             case "x"://小
-                if (xt < cfg.MiniUpdateSpan)
+                if (minutes < cfg.MiniUpdateSpan)
                 {
                     return;
                 }
@@ -89,7 +89,7 @@ public partial class update : System.Web.UI.Page
                 updatex(id, cityname);
                 break;
             case "h"://详
-                if (xt < cfg.DetailUpdateSpan)
+                if (minutes < cfg.DetailUpdateSpan)
                 {
                     return;
                 }
@@ -170,8 +170,7 @@ public partial class update : System.Web.UI.Page
         {
             return "";
         }
-        String Localstring = null;
-        Localstring = Localstring + xmarr[3] + "{xm/}" + "\n"; //当天日期
+        String Localstring = xmarr[3] + "{xm/}" + "\n"; //当天日期
         Localstring = Localstring + xmarr[4] + "{xm/}" + "\n";
         Localstring = Localstring + xmarr[6] + "{xm/}" + "\n";
         Localstring = Localstring + xmarr[8] + "{xm/}" + "\n";
@@ -192,14 +191,12 @@ public partial class update : System.Web.UI.Page
     }
     protected string GetXhtml(string localdatastring, string cityid, string cityname)
     {
-        String strLocaldata = localdatastring;
-        String[] xmarr = strLocaldata.Split(new string[] { "{xm/}" }, StringSplitOptions.None);
+        String[] xmarr = localdatastring.Split(new string[] { "{xm/}" }, StringSplitOptions.None);
         if (xmarr.Length < 2)
         {
             return null;
         }
-        string retstring = "";
-        retstring = webio.Read(dirpre.PathPre + "templates/template_x.html");
+        string retstring = webio.Read(dirpre.PathPre + "templates/template_x.html");
         retstring = retstring.Replace("{#xm_time}", DateTime.Now.ToString());
         retstring = retstring.Replace("{#xm_cityid}", cityid);
         retstring = retstring.Replace("{#xm_cityname}", cityname);
@@ -216,14 +213,12 @@ public partial class update : System.Web.UI.Page
     }
     protected string GetHhtml(string localdatastring, string cityid, string cityname)
     {
-        String strLocaldata = localdatastring;
-        String[] xmarr = strLocaldata.Split(new string[] { "{xm/}" }, StringSplitOptions.None);
+        String[] xmarr = localdatastring.Split(new string[] { "{xm/}" }, StringSplitOptions.None);
         if (xmarr.Length < 2)
         {
             return null;
         }
-        string retstring = "";
-        retstring = webio.Read(dirpre.PathPre + "templates/template_show.html");
+        string retstring = webio.Read(dirpre.PathPre + "templates/template_show.html");
         retstring = retstring.Replace("{#xm_time}", DateTime.Now.ToString());
         retstring = retstring.Replace("{#xm_cityid}", cityid);
         retstring = retstring.Replace("{#xm_cityname}", cityname);
@@ -267,8 +262,7 @@ public partial class update : System.Web.UI.Page
     /// <returns></returns>
     protected double GetToNowMinutes(DateTime xdatetime)
     {
-        TimeSpan cjspan = DateTime.Now.Subtract(xdatetime);
-        return cjspan.TotalMinutes;
+        return DateTime.Now.Subtract(xdatetime).TotalMinutes;
     }
     private bool IsInFolder(string folder, string file)
     {
@@ -316,8 +310,7 @@ public partial class update : System.Web.UI.Page
         string stringstate = "";
         string cname = "";
         DB db = new DB(dirpre.PathPre);
-        DataSet rootds = new DataSet();
-        rootds = db.Db.Ds("select * from xm_zoneclass where rootid=0");
+        DataSet rootds = db.Db.Ds("select * from xm_zoneclass where rootid=0");
 
         for (int xx = 0; xx < rootds.Tables[0].Rows.Count; xx++)
         {

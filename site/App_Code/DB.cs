@@ -54,7 +54,6 @@ public class DB
         // A failed parse leaves cityid at 0, so empty or non-numeric input queries xm_cmaid=0. The
         // condition only ever holds a formatted long.
         long.TryParse(scityid, NumberStyles.Integer, CultureInfo.InvariantCulture, out cityid);
-        string result = _Db.RsoneField("xm_zoneclass", "fname", "xm_cmaid=" + cityid.ToString(CultureInfo.InvariantCulture));
-        return result;
+        return _Db.RsoneField("xm_zoneclass", "fname", "xm_cmaid=" + cityid.ToString(CultureInfo.InvariantCulture));
     }
 }
