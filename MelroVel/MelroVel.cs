@@ -197,15 +197,15 @@ namespace MelroVel
 		private void setconfig(string key,string Iv)
 		{
 			string tempstr= "00000000";
-			bool isnull=(key.Length>=8);
-			if (!isnull)
+			bool islong=(key.Length>=8);
+			if (!islong)
 			{
 				_CryKey =key +tempstr.Substring(0 , 8-key.Length);
 			}
 			else
 			{_CryKey =key.Substring(0 , 8) ;}
-			isnull=(Iv.Length>=8);
-			if (!isnull)
+			islong=(Iv.Length>=8);
+			if (!islong)
 			{
 				_CryIV =Iv +tempstr.Substring(0 , 8-Iv.Length);
 			}
